@@ -191,9 +191,8 @@ namespace BelneLia.BatchPlus.ErrorReporter
                     }
                     else // CASE 2 : ABPD Error
                     {
-                        // PadRight only pads and never cuts, so this appends the whole original
-                        // string rather than the part before the ABPD tag.
-                        sMessage = strCompare.Substring(ini)+"\n\n * In an operation related to Aspen Batch Process Developer\n\n * Originated in: " + strCompare.PadRight(endABPD);
+                        // Originated in: the part of the original string before the ABPD tag.
+                        sMessage = strCompare.Substring(ini)+"\n\n * In an operation related to Aspen Batch Process Developer\n\n * Originated in: " + strCompare.Substring(0, endABPD);
                         ErrTypeReport = ErrDateInstance + "ABPDOperation";
                         el = ErrorLevel.Error;
                         ErrNumberABPD++;

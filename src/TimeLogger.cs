@@ -5,7 +5,7 @@ namespace BelneLia.BatchPlus.ErrorReporter
     public class TimeLogger
     {
         /// <summary>
-        /// Starts on, but LogTime does nothing, so the switch has no effect.
+        /// Starts on; while on, LogTime writes one line per call to the console.
         /// </summary>
         static bool bTurnedOn = true;
         public static void TurnOn()
@@ -20,6 +20,10 @@ namespace BelneLia.BatchPlus.ErrorReporter
 
         public static void LogTime(string methodName, DateTime enterTime, DateTime leaveTime)
         {
+            if (bTurnedOn)
+            {
+                Console.Out.WriteLine(DateTime.Now + "- " + methodName + ": entered " + enterTime + ", left " + leaveTime + ", took " + (leaveTime - enterTime));
+            }
         }
 
     }
