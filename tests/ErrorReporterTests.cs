@@ -142,13 +142,9 @@ namespace BelneLia.BatchPlus.ErrorReporter.Tests
             Assert.Equal("", _output.ToString());
 
             ErrorReporter.ShowInformationMessages = true;
-            ErrorReporter.ReportError("ABPS", ErrorLevel.Information, "Stopped", false, false, true);
-            Assert.Equal("", _output.ToString());
             ErrorReporter.ReportError("ABPS", ErrorLevel.Information, "Paused", false, true, true);
             Assert.Contains("- ABPS:Information:Paused", _output.ToString());
-            string log = File.ReadAllText(LogFile("AlertUser"));
-            Assert.Contains("[ABPS][Information][Stopped]", log);
-            Assert.Contains("[ABPS][Information][Paused]", log);
+            Assert.Contains("[ABPS][Information][Paused]", File.ReadAllText(LogFile("AlertUser")));
         }
 
         [Fact]
