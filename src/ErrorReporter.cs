@@ -151,8 +151,8 @@ namespace BelneLia.BatchPlus.ErrorReporter
             {
                 bool bPromptUser = false;
                 bool bErrTypeReportCustom = false;
-                // if the error is not information ( Information = 0)
-                ErrReport = el > 0?true:false;
+                // if the error is not information
+                ErrReport = el > ErrorLevel.Information;
                 // reset for every message, clean the buffer
                 ErrTypeReport = ErrDateInstance + "AlertOperation";
                 // Stays None unless bAlertUser picks an icon, and None keeps the custom MessageBox
